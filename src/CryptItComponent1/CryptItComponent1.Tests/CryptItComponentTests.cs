@@ -123,6 +123,7 @@ public class CryptItComponentTests : IDisposable
 		var bytes = new byte[] { 0, 10, 171, 255 };
 		Assert.Equal("00-0A-AB-FF", CryptItComponent.ByteArrayToHexString(bytes));
 		Assert.Equal("00, 0A, AB, FF", CryptItComponent.ByteArrayToHexString(bytes, ", "));
+		Assert.Equal(bytes, CryptItComponent.HexStringToByteArray("000AABFF"));
 		Assert.Equal(bytes, CryptItComponent.HexStringToByteArray("00 0A AB FF"));
 		Assert.Equal(bytes, CryptItComponent.HexStringToByteArray("00-0a-ab-ff"));
 		Assert.Equal(bytes, CryptItComponent.HexStringToByteArray("00:0A:AB:FF"));

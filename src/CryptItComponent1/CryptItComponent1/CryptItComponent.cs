@@ -312,9 +312,13 @@ public class CryptItComponent : IDisposable
     public static byte[] HexStringToByteArray(string s, params string[] separator)
     {
         string[] val = s.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-        var result = new byte[val.Length];
-        for (int i = 0; i < val.Length; i++) result[i] = Convert.ToByte(val[i], 16);
-        return result;
+        var result = new System.Collections.Generic.List<byte>();
+        foreach (string v in val)
+        {
+            string hex = v.Length % 2 == 0 ? v : "0" + v;
+            for (int i = 0; i < hex.Length; i += 2) result.Add(Convert.ToByte(hex.Substring(i, 2), 16));
+        }
+        return result.ToArray();
     }
     /// <summary>
     /// Converts the byte array into a hex string separated by a dash
