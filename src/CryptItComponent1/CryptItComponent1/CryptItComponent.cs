@@ -130,8 +130,7 @@ public class CryptItComponent : IDisposable
 	{
 		if (encryptedString == null) throw new ArgumentNullException("encryptedString");
 		if (encoding == null) throw new ArgumentNullException("encoding");
-		var bytes = DecryptByteArray(encryptedString);
-		return encoding.GetString(bytes);
+		return encoding.GetString(DecryptByteArray(encryptedString));
 	}
 	#endregion
 	#region Byte[]
@@ -158,9 +157,8 @@ public class CryptItComponent : IDisposable
 	/// <returns>decrypted byte array</returns>
 	public byte[] DecryptByteArray(byte[] encryptedData)
 	{
-		System.IO.MemoryStream ms = new System.IO.MemoryStream(encryptedData, false);
 		System.IO.MemoryStream decryptedStream = new MemoryStream();
-		DecryptStream(ms, decryptedStream);
+		DecryptStream(new System.IO.MemoryStream(encryptedData, false), decryptedStream);
 		return decryptedStream.ToArray();
 	}
 	#endregion
@@ -210,9 +208,8 @@ public class CryptItComponent : IDisposable
 	public Object DecryptObject(byte[] encryptedObj)
 	{
 		if (encryptedObj == null) throw new ArgumentNullException("encryptedObj");
-		System.IO.MemoryStream ms = new System.IO.MemoryStream(encryptedObj, false);
 		System.Runtime.Serialization.Formatters.Binary.BinaryFormatter serializer = new BinaryFormatter();
-		using (System.Security.Cryptography.CryptoStream cs = new System.Security.Cryptography.CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Read))
+		using (System.Security.Cryptography.CryptoStream cs = new System.Security.Cryptography.CryptoStream(new System.IO.MemoryStream(encryptedObj, false), alg.CreateDecryptor(), CryptoStreamMode.Read))
 		{
 			return serializer.Deserialize(cs);
 		}
@@ -311,9 +308,8 @@ public class CryptItComponent : IDisposable
     /// <returns>a parsed byte array</returns>
     public static byte[] HexStringToByteArray(string s, params string[] separator)
     {
-        string[] val = s.Split(separator, StringSplitOptions.RemoveEmptyEntries);
         var result = new System.Collections.Generic.List<byte>();
-        foreach (string v in val)
+        foreach (string v in s.Split(separator, StringSplitOptions.RemoveEmptyEntries))
         {
             string hex = v.Length % 2 == 0 ? v : "0" + v;
             for (int i = 0; i < hex.Length; i += 2) result.Add(Convert.ToByte(hex.Substring(i, 2), 16));
